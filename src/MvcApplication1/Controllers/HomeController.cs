@@ -248,7 +248,7 @@ namespace MvcApplication1.Controllers
                     temp.large = rec.large;
                     temp.date = date;
                     temp.amount = rec.amount;
-                    ent.Entry(temp).State = System.Data.EntityState.Modified;
+                    ent.Entry(temp).State = System.Data.Entity.EntityState.Modified;
                 }
                 ent.SaveChanges();
                 return RedirectToAction("../Home/AllOrders");
