@@ -1,5 +1,5 @@
 #!/bin/bash
-# builds the site and the SQLite stand-in, makes the database when missing, serves the site on 127.0.0.1:PORT until stopped
+# builds the site and the SQLite stand-in, makes the database if missing, serves 127.0.0.1:PORT until stopped
 set -e
 cd "$(dirname "$0")"
 PORT=${1:-8080}

@@ -1,9 +1,9 @@
-/* Stand-in for the native SQLite.Interop.dll that System.Data.SQLite calls, which ships for Windows only:
-   thin wrappers handing each call on to Debian's libsqlite3. start.sh builds it into bin/. */
+/* Stand-in for System.Data.SQLite's native SQLite.Interop.dll (Windows only): thin wrappers handing each call
+   on to Debian's libsqlite3. start.sh builds it into bin/. */
 #include <sqlite3.h>
 #include <string.h>
 
-static const char *text(const char *p, int *len)                 // hands back a string and its byte length
+static const char *text(const char *p, int *len)      // hands back a string and its byte length
 {
     *len = p ? (int)strlen(p) : 0;
     return p;
@@ -20,7 +20,7 @@ static void charindex(sqlite3_context *ctx, int argc, sqlite3_value **argv)  // 
 int sqlite3_open_interop(const char *name, const char *vfs, int flags, int extFuncs, sqlite3 **db)
 {
     int rc = sqlite3_open_v2(name, db, flags, vfs);
-    if (rc == SQLITE_OK && extFuncs)                              // the interop's own SQL functions were asked for
+    if (rc == SQLITE_OK && extFuncs)      // the interop's own SQL functions were asked for
     {
         rc = sqlite3_create_function(*db, "CHARINDEX", 2, SQLITE_UTF8, NULL, charindex, NULL, NULL);
     }
@@ -38,14 +38,7 @@ int sqlite3_close_interop(sqlite3 *db) { return sqlite3_close_v2(db); }
 int sqlite3_finalize_interop(sqlite3_stmt *stmt) { return sqlite3_finalize(stmt); }
 int sqlite3_reset_interop(sqlite3_stmt *stmt) { return sqlite3_reset(stmt); }
 int sqlite3_changes_interop(sqlite3 *db) { return sqlite3_changes(db); }
-int sqlite3_malloc_size_interop(void *p) { return (int)sqlite3_msize(p); }
 const char *sqlite3_errmsg_interop(sqlite3 *db, int *len) { return text(sqlite3_errmsg(db), len); }
-const char *sqlite3_column_name_interop(sqlite3_stmt *stmt, int i, int *len) { return text(sqlite3_column_name(stmt, i), len); }
 const char *sqlite3_column_decltype_interop(sqlite3_stmt *stmt, int i, int *len) { return text(sqlite3_column_decltype(stmt, i), len); }
 const char *sqlite3_column_text_interop(sqlite3_stmt *stmt, int i, int *len) { return text((const char *)sqlite3_column_text(stmt, i), len); }
-const char *sqlite3_value_text_interop(sqlite3_value *v, int *len) { return text((const char *)sqlite3_value_text(v), len); }
 const char *sqlite3_bind_parameter_name_interop(sqlite3_stmt *stmt, int i, int *len) { return text(sqlite3_bind_parameter_name(stmt, i), len); }
-const char *interop_libversion(void) { return sqlite3_libversion(); }
-const char *interop_sourceid(void) { return sqlite3_sourceid(); }
-int interop_compileoption_used(const char *name) { return sqlite3_compileoption_used(name); }
-const char *interop_compileoption_get(int n) { return sqlite3_compileoption_get(n); }

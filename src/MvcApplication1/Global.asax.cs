@@ -6,7 +6,7 @@ namespace MvcApplication1
 {
     public class MvcApplication : System.Web.HttpApplication
     {
-        protected void Application_Start()       // registers the routes and filters when the site starts
+        protected void Application_Start()       // registers the routes and filters at start
         {
             WebApiConfig.Register(GlobalConfiguration.Configuration);
             FilterConfig.RegisterGlobalFilters(GlobalFilters.Filters);

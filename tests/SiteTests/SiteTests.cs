@@ -38,9 +38,9 @@ namespace SiteTests
     {
         public const string Url = "http://127.0.0.1:8090";
 
-        static HttpClient Browser() => new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Url) };
+        static HttpClient Browser(bool follow = true) => new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = follow }) { BaseAddress = new Uri(Url) };
 
-        static (string Path, string Page) Send(HttpClient client, string path, string form = null)     // GET, or POST of a form, following redirects
+        static (string Path, string Page) Send(HttpClient client, string path, string form = null)     // GET, or POST of a form
         {
             var response = form == null ? client.GetAsync(path).Result : client.PostAsync(path, new StringContent(form, null, "application/x-www-form-urlencoded")).Result;
             return (response.RequestMessage.RequestUri.AbsolutePath, response.Content.ReadAsStringAsync().Result);
@@ -53,9 +53,11 @@ namespace SiteTests
             return client;
         }
 
-        static void Add(HttpClient admin, int billNo, string shop, int small, int large, string date)
+        static string Token(string page) => "__RequestVerificationToken=" + Uri.EscapeDataString(Regex.Match(page, "Token.+?value=\"([^\"]+)").Groups[1].Value);     // the page's anti-forgery field
+
+        static void Add(HttpClient admin, int billNo, string shop, int? small, int large, string date)
         {
-            Send(admin, "/Home/AddRecord", $"billNo={billNo}&orderNo=O{billNo}&shopName={shop}&small={small}&large={large}&zone=Zone+-+1&date={date}");
+            Send(admin, "/Home/AddRecord", $"{Token(Send(admin, "/Home/Zone1").Page)}&billNo={billNo}&orderNo=O{billNo}&shopName={shop}&small={small}&large={large}&zone=Zone+-+1&date={date}");
         }
 
         static double Total(string page) => double.Parse(Regex.Match(page, "Total: ([0-9.]+)").Groups[1].Value);
@@ -97,6 +99,7 @@ namespace SiteTests
             var admin = As("ak", "ak123");
             var before = Total(Send(admin, "/Home/AllOrders").Page);
             Add(admin, 201, "Corner", 2, 1, "01/01/2026");
+            Add(admin, 202, "Blank", null, 1, "01/01/2026");        // no small count, so no amount
             var page = Send(admin, "/Home/AllOrders").Page;
             Assert.Contains("<td>Corner</td><td>2</td><td>1</td><td>1760</td>", page);
             Assert.Equal(before + 1760, Total(page));
@@ -117,8 +120,9 @@ namespace SiteTests
         {
             var admin = As("ak", "ak123");
             Add(admin, 401, "Depot", 2, 1, "01/01/2026");
-            Assert.Contains("name=\"small\" type=\"number\" value=\"2\"", Send(admin, "/Home/EditRecord?billNo=401").Page);
-            var page = Send(admin, "/Home/UpdateRecord", "billNo=401&orderNo=O401&small=1&large=1").Page;
+            var edit = Send(admin, "/Home/EditRecord?billNo=401").Page;
+            Assert.Contains("name=\"small\" type=\"number\" value=\"2\"", edit);
+            var page = Send(admin, "/Home/UpdateRecord", $"{Token(edit)}&billNo=401&orderNo=O401&small=1&large=1").Page;
             var today = DateTime.Now.ToString("dd/MM/yyyy");
             Assert.Contains($"<td>Depot</td><td>1</td><td>1</td><td>1240</td><td>Zone - 1</td><td>{today}</td>", page);
         }
@@ -128,8 +132,10 @@ namespace SiteTests
         {
             var admin = As("ak", "ak123");
             Add(admin, 501, "Stall", 1, 0, "01/01/2026");
-            Assert.Contains("<td>501</td>", Send(admin, "/Home/AllOrders").Page);
-            Assert.DoesNotContain("<td>501</td>", Send(admin, "/Home/DeleteRecord?billNo=501").Page);
+            Send(admin, "/Home/DeleteRecord?billNo=501");       // a plain GET, as from a link
+            var page = Send(admin, "/Home/AllOrders").Page;
+            Assert.Contains("<td>501</td>", page);
+            Assert.DoesNotContain("<td>501</td>", Send(admin, "/Home/DeleteRecord", $"{Token(page)}&billNo=501").Page);
         }
 
         [Fact]
@@ -146,7 +152,7 @@ namespace SiteTests
             var byBill = Send(user, "/Home/SearchOrderNo?searchRec=602").Page;
             Assert.Contains("<td>602</td>", byBill);
             Assert.Equal(720, Total(byBill));
-            Assert.Contains("<h2>Error</h2>", Send(user, "/Home/SearchOrderNo?searchRec=x").Page);
+            Assert.DoesNotContain("<h2>Error</h2>", Send(user, "/Home/SearchOrderNo?searchRec=x").Page);
         }
 
         [Fact]
@@ -157,6 +163,9 @@ namespace SiteTests
             Assert.Equal("/Home/Restricted", Send(user, "/Home/Zone1").Path);
             Assert.Contains("<h2>Contact Us</h2>", Send(user, "/Home/ContactUs").Page);
             Assert.Equal("/Home/Login", Send(Browser(), "/Home/AllOrders").Path);
+            var stranger = Browser(false);      // a failed login, not sent on to Login
+            Send(stranger, "/Home/LoginOK", "name=ak&password=wrong");
+            Assert.DoesNotContain("<h2>Search</h2>", Send(stranger, "/Home/Search").Page);
         }
     }
 }

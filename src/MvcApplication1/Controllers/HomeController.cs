@@ -35,7 +35,7 @@ namespace MvcApplication1.Controllers
             }
             else        // if not user remain at Login page
             {
-                Session["user"] = "noUser";
+                Session["user"] = null;
                 return RedirectToAction("../Home/Login");
             }
         }
@@ -82,7 +82,7 @@ namespace MvcApplication1.Controllers
                 float sum = 0;
                 foreach (Record temp in ent.Records)
                 {
-                    sum += (float)temp.amount;
+                    sum += (float)(temp.amount ?? 0);
 
                 }
                 ViewBag.Total = sum;
@@ -215,6 +215,7 @@ namespace MvcApplication1.Controllers
         }
 
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult AddRecord(Record rec)            // Adding the bill record to the database
         {
             if ((string)Session["user"] == admin)
@@ -232,6 +233,7 @@ namespace MvcApplication1.Controllers
             return RedirectToAction("../Home/Login");
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult UpdateRecord(Record rec)            // Updating the bill records
         {
             if ((string)Session["user"] == admin)
@@ -260,6 +262,7 @@ namespace MvcApplication1.Controllers
             return RedirectToAction("../Home/Login");
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeleteRecord()               // Deleting the bill records
         {
             if ((string)Session["user"] == admin)
@@ -313,7 +316,7 @@ namespace MvcApplication1.Controllers
                 {
                     foreach (Record temp in list_shop)
                     {
-                        sum += (float)temp.amount;
+                        sum += (float)(temp.amount ?? 0);
 
                         rec.Add(temp);
                     }
@@ -331,7 +334,7 @@ namespace MvcApplication1.Controllers
                 float sum = 0;
                 List<Record> rec = new List<Record>();
                 string content = Request["searchRec"];
-                int cont = int.Parse(content);
+                int.TryParse(content, out int cont);
                 var list_shop = ent.Records.Where(x => x.billNo == cont);
                 if (content == null)
                 {
@@ -341,7 +344,7 @@ namespace MvcApplication1.Controllers
                 {
                     foreach (Record temp in list_shop)
                     {
-                        sum += (float)temp.amount;
+                        sum += (float)(temp.amount ?? 0);
 
                         rec.Add(temp);
                     }
