@@ -46,7 +46,7 @@ namespace MvcApplication1.Controllers
             {
                 return View();
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -55,7 +55,7 @@ namespace MvcApplication1.Controllers
 
         public ActionResult ContactUs()
         {
-            if ((string)Session["user"] != null)
+            if (Session["user"] != null)
             {
                 return View();
             }
@@ -63,7 +63,7 @@ namespace MvcApplication1.Controllers
         }
         public ActionResult Search()
         {
-            if ((string)Session["user"] != null)
+            if (Session["user"] != null)
             {
                 return View();
             }
@@ -88,7 +88,7 @@ namespace MvcApplication1.Controllers
                 ViewBag.Total = sum;
                 return View(ent.Records.ToList());
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -131,7 +131,7 @@ namespace MvcApplication1.Controllers
             {
                 return View();
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -144,7 +144,7 @@ namespace MvcApplication1.Controllers
             {
                 return View();
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -158,7 +158,7 @@ namespace MvcApplication1.Controllers
             {
                 return View();
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -171,7 +171,7 @@ namespace MvcApplication1.Controllers
             {
                 return View();
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -184,7 +184,7 @@ namespace MvcApplication1.Controllers
             {
                 return View();
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -226,7 +226,7 @@ namespace MvcApplication1.Controllers
                 ent.SaveChanges();
                 return RedirectToAction("../Home/Welcome");
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -255,7 +255,7 @@ namespace MvcApplication1.Controllers
                 ent.SaveChanges();
                 return RedirectToAction("../Home/AllOrders");
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -273,7 +273,7 @@ namespace MvcApplication1.Controllers
                 ent.SaveChanges();
                 return RedirectToAction("../Home/AllOrders");
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -288,7 +288,7 @@ namespace MvcApplication1.Controllers
                 var Edit_rec = ent.Records.Where(x => x.billNo == billNo);
                 return View(Edit_rec);
             }
-            else if ((string)Session["user"] != null)
+            else if (Session["user"] != null)
             {
                 return RedirectToAction("../Home/Restricted");
             }
@@ -302,7 +302,7 @@ namespace MvcApplication1.Controllers
         public ActionResult SearchByName()      // Search
         {
 
-            if ((string)Session["user"] != null)
+            if (Session["user"] != null)
             {
                 float sum = 0;
                 List<Record> rec = new List<Record>();
@@ -329,7 +329,7 @@ namespace MvcApplication1.Controllers
         public ActionResult SearchOrderNo()      // Search
         {
 
-            if ((string)Session["user"] != null)
+            if (Session["user"] != null)
             {
                 float sum = 0;
                 List<Record> rec = new List<Record>();
