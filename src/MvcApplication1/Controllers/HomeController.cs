@@ -18,12 +18,12 @@ namespace MvcApplication1.Controllers
             return View();
         }
 
-        public ActionResult LoginOK(Login adm)      // Checking the Username and Password
+        public ActionResult LoginOK(Login login)      // Checking the Username and Password
         {
-            var check_user = ent.Logins.Where(x => x.name == adm.name && x.password == adm.password);
+            var check_user = ent.Logins.Where(x => x.name == login.name && x.password == login.password);
             if (check_user.Count() > 0)
             {
-                Session["user"] = adm.name;
+                Session["user"] = login.name;
                 if ((string)Session["user"] == admin) // if admin
                 {
                     return RedirectToAction("../Home/Welcome");
@@ -334,15 +334,15 @@ namespace MvcApplication1.Controllers
                 float sum = 0;
                 List<Record> rec = new List<Record>();
                 string content = Request["searchRec"];
-                int.TryParse(content, out int cont);
-                var list_shop = ent.Records.Where(x => x.billNo == cont);
+                int.TryParse(content, out int billNo);
+                var list_bill = ent.Records.Where(x => x.billNo == billNo);
                 if (content == null)
                 {
                     rec = null;
                 }
                 else
                 {
-                    foreach (Record temp in list_shop)
+                    foreach (Record temp in list_bill)
                     {
                         sum += (float)(temp.amount ?? 0);
 
